@@ -110,7 +110,7 @@ enum ENEMY_STATE
 			} else {
 				currentState = oldState;
 			}
-		} else if (status == GameManager.Status.Pause) 
+		} else if (status == GameManager.Status.Init) 
 		{
 			cache.velocity = Vector2.zero;
 			cache.bodyType = RigidbodyType2D.Kinematic;

@@ -6,7 +6,7 @@ using DarkTonic.MasterAudio;
 public class EnemyManager : MonoBehaviour {
 
 	/// <summary>
-	/// Static so agents read it when they enter INIT. levelUP sets it and a Pause resets it to 0.
+	/// Static so agents read it when they enter INIT. levelUP sets it and an Init resets it to 0.
 	/// </summary>
 	public static float speedMult = 1f;
 	public Transform parentObject;
@@ -35,8 +35,8 @@ public class EnemyManager : MonoBehaviour {
 	{	GameManager.OnGameStatus -= GameStatus;}
 	void GameStatus (GameManager.Status status)
 	{
-		// Pause resets the whole run: the wave, speed, rain, every pooled object and the music.
-		if (status == GameManager.Status.Pause) 
+		// Init resets the whole run: the wave, speed, rain, every pooled object and the music.
+		if (status == GameManager.Status.Init) 
 		{
 			wave = startWave;
 			speedMult = 0f;
@@ -149,7 +149,7 @@ public class EnemyManager : MonoBehaviour {
 				break;
 			}
 		}
-		// Fires once per run, when the wave after the increment reaches IntenseMusicWave. A Pause
+		// Fires once per run, when the wave after the increment reaches IntenseMusicWave. An Init
 		// clears the flag.
 		if (IntenseTriggered == false && wave >= IntenseMusicWave) {
 			IntenseTriggered = true;

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+/// <summary>Each test starts from a fresh engine, an empty data folder and the game's statics at their start values.</summary>
+public abstract class Fresh : IDisposable
+{
+	protected readonly string Data = Path.Combine (Path.GetTempPath (), "game-test-" + Guid.NewGuid ().ToString ("N"));
+
+	protected Fresh ()
+	{
+		Engine.Reset (Data);
+		foreach (var type in typeof (GameManager).Assembly.GetTypes ().Where (t => t.Namespace == null && t.TypeInitializer != null)) {
+			foreach (var f in type.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where (f => !f.IsLiteral && !f.IsInitOnly))
+				f.SetValue (null, f.FieldType.IsValueType ? Activator.CreateInstance (f.FieldType) : null);
+			type.TypeInitializer.Invoke (null, null);
+		}
+	}
+
+	public void Dispose ()
+	{
+		Engine.Reset (Data);
+		Directory.Delete (Data, true);
+	}
+}
