@@ -38,12 +38,7 @@ namespace UnityEngine.UI
 
 		public bool IsInteractable ()
 		{
-			if (!interactable) return false;
-			for (var t = transform; t != null; t = t.parent) {
-				var g = t.GetComponent<CanvasGroup> ();
-				if (g != null && !g.interactable) return false;
-			}
-			return true;
+			return interactable && gameObject.GetComponentsInParent<CanvasGroup> ().All (g => g.interactable);
 		}
 
 		public void Select ()

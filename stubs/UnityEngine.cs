@@ -301,14 +301,8 @@ namespace UnityEngine
 		public T[] GetComponents<T> () => components.OfType<T> ().ToArray ();
 		public T GetComponentInChildren<T> () => GetComponentsInChildren<T> ().FirstOrDefault ();
 		public T[] GetComponentsInChildren<T> (bool includeInactive = false) => transform.Walk ().Where (t => includeInactive || t.gameObject.activeInHierarchy).SelectMany (t => t.gameObject.components.OfType<T> ()).ToArray ();
-		public T GetComponentInParent<T> ()
-		{
-			for (var t = transform; t != null; t = t.parent) {
-				var c = t.gameObject.GetComponent<T> ();
-				if (c != null) return c;
-			}
-			return default (T);
-		}
+		public T[] GetComponentsInParent<T> () => transform.Ancestors ().SelectMany (t => t.gameObject.components.OfType<T> ()).ToArray ();
+		public T GetComponentInParent<T> () => GetComponentsInParent<T> ().FirstOrDefault ();
 		public bool CompareTag (string tag) => this.tag == tag;
 
 		public void SetActive (bool value)
@@ -381,6 +375,11 @@ namespace UnityEngine
 		public Quaternion localRotation {
 			get { return Quaternion.Euler (localEulerAngles); }
 			set { localEulerAngles = value.eulerAngles; }
+		}
+
+		internal IEnumerable<Transform> Ancestors ()
+		{
+			for (var t = this; t != null; t = t.parent) yield return t;
 		}
 
 		internal IEnumerable<Transform> Walk ()

@@ -22,6 +22,32 @@ public abstract class Fresh : IDisposable
 		}
 	}
 
+	/// <summary>Starts the example on this test's data folder and runs the boot to the home menu.</summary>
+	protected string Boot (float seconds = 4f)
+	{
+		return Capture (() => {
+			Program.Start (Data);
+			Engine.Run (seconds);
+		});
+	}
+
+	/// <summary>Runs example commands and returns what they printed.</summary>
+	protected string Run (params string[] commands)
+	{
+		return Capture (() => { foreach (var c in commands) Program.Execute (c); });
+	}
+
+	protected static string Capture (Action action)
+	{
+		var previous = Console.Out;
+		var output = new StringWriter ();
+		Console.SetOut (output);
+		try { action (); } finally { Console.SetOut (previous); }
+		return output.ToString ();
+	}
+
+	protected static T Find<T> (string name) where T : Component => Engine.Objects.First (o => o.name == name).GetComponent<T> ();
+
 	public void Dispose ()
 	{
 		Engine.Reset (Data);
