@@ -181,8 +181,8 @@ enum ENEMY_STATE
 				break;
 			case ENEMY_STATE.GETUP:
 				// Inside JumpAttackDistance + 0.5 of x = 0 (1.5 by default) there is no room to
-				// jump, so the agent only walks.
-				if (Mathf.Abs (cache.position.x) < (JumpAttackDistance + 0.5f)) {
+				// jump, so the agent only walks, as does an agent without a jump clip.
+				if (m_jump == null || Mathf.Abs (cache.position.x) < (JumpAttackDistance + 0.5f)) {
 					jumper = false;
 				} else {
 					jumper = (Random.Range (0, 2) > 0);

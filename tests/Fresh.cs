@@ -12,14 +12,17 @@ public abstract class Fresh : IDisposable
 {
 	protected readonly string Data = Path.Combine (Path.GetTempPath (), "game-test-" + Guid.NewGuid ().ToString ("N"));
 
+	/// <summary>The game's static fields as their initializers left them, read before any test ran.</summary>
+	static readonly (FieldInfo field, object value)[] statics = typeof (GameManager).Assembly.GetTypes ()
+		.Where (t => t.Namespace == null && !t.IsGenericTypeDefinition)
+		.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+		.Where (f => !f.IsLiteral && !f.IsInitOnly)
+		.Select (f => (f, f.GetValue (null))).ToArray ();
+
 	protected Fresh ()
 	{
 		Engine.Reset (Data);
-		foreach (var type in typeof (GameManager).Assembly.GetTypes ().Where (t => t.Namespace == null && t.TypeInitializer != null)) {
-			foreach (var f in type.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where (f => !f.IsLiteral && !f.IsInitOnly))
-				f.SetValue (null, f.FieldType.IsValueType ? Activator.CreateInstance (f.FieldType) : null);
-			type.TypeInitializer.Invoke (null, null);
-		}
+		foreach (var (field, value) in statics) field.SetValue (null, value);
 	}
 
 	/// <summary>Starts the example on this test's data folder and runs the boot to the home menu.</summary>
@@ -45,6 +48,16 @@ public abstract class Fresh : IDisposable
 		try { action (); } finally { Console.SetOut (previous); }
 		return output.ToString ();
 	}
+
+	/// <summary>Boots, opens every level and loads the given one.</summary>
+	protected string Level (int level)
+	{
+		Boot ();
+		return Run ("call SceneLoader unlockScene 1", "call SceneLoader unlockScene 2", "call SceneLoader SceneSet " + level, "wait 2");
+	}
+
+	/// <summary>Loads the level and starts a round.</summary>
+	protected string Play (int level) => Level (level) + Run ("click StartButton", "wait 0.5");
 
 	protected static T Find<T> (string name) where T : Component => Engine.Objects.First (o => o.name == name).GetComponent<T> ();
 
