@@ -17,4 +17,18 @@ public class RankTests : Fresh
 		gm.RankCalc ();
 		Assert.Equal (("Legend", "1"), (GameManager.rankLabel, GameManager.rankNo));
 	}
+
+	[Theory]
+	[InlineData (9, "Rookie", "16")]
+	[InlineData (10, "Novice", "15")]
+	[InlineData (49, "Trainee", "12")]
+	[InlineData (50, "Skilled", "11")]
+	[InlineData (100, "Expert", "10")]
+	[InlineData (999, "Invincible", "2")]
+	public void RankBandsChangeAtTheirBounds (int score, string label, string number)
+	{
+		GameManager.score = score;
+		new GameObject ("GM").AddComponent<GameManager> ().RankCalc ();
+		Assert.Equal ((label, number), (GameManager.rankLabel, GameManager.rankNo));
+	}
 }
