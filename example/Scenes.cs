@@ -55,7 +55,9 @@ public static class Scenes
 
 	static DOTweenAnimation Panel (string name, Transform parent)
 	{
-		return Group (name, parent, 0f).gameObject.AddComponent<DOTweenAnimation> ();
+		var group = Group (name, parent, 0f);
+		group.interactable = group.blocksRaycasts = true;
+		return group.gameObject.AddComponent<DOTweenAnimation> ();
 	}
 
 	static Text Label (string name, Transform parent, string text = "")
@@ -209,12 +211,13 @@ public static class Scenes
 		gm.GameOverMenu = Panel ("GameOverMenu", game);
 		ads.SpeedUpMenu = Panel ("SpeedUpMenu", game);
 		ads.SpeedUpText = Label ("SpeedUpText", ads.SpeedUpMenu.transform);
-		Btn ("SpeedUpAccept", ads.SpeedUpMenu.transform, ads.AcceptSpeedUp);
-		Btn ("SpeedUpDecline", ads.SpeedUpMenu.transform, ads.NoSpeedUp);
+		Btn ("SpeedUpAccept", ads.SpeedUpMenu.transform, () => { ads.SpeedUpMenu.DOPlayBackwards (); ads.AcceptSpeedUp (); });
+		Btn ("SpeedUpDecline", ads.SpeedUpMenu.transform, () => { ads.SpeedUpMenu.DOPlayBackwards (); ads.NoSpeedUp (); });
 		ads.ExtraMenu = Panel ("ExtraMenu", canvas);
 		ads.Energy = Add<Image> ("ExtraEnergy", ads.ExtraMenu.transform);
 		ads.Health = Add<Image> ("ExtraHealth", ads.ExtraMenu.transform);
 		ads.Info = Label ("ExtraInfo", ads.ExtraMenu.transform);
+		Btn ("ExtraClose", ads.ExtraMenu.transform, ads.ExtraMenu.DOPlayBackwards);
 		ads.SL = sl;
 		ads.GM = gm;
 
