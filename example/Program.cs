@@ -27,6 +27,8 @@ public static class Program
 	public static void Start (string dataPath)
 	{
 		Engine.Reset (Path.GetFullPath (dataPath));
+		// The network time asks a web server on this machine (none by default, so the local clock answers).
+		DateTimeNist.server = "http://127.0.0.1:8080/";
 		Scenes.Register ();
 		Engine.Boot ();
 		Engine.Step ();

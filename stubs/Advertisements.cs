@@ -16,7 +16,7 @@ namespace UnityEngine.Advertisements
 
 		public static Advertisements Instance => instance ?? (instance = new Advertisements ());
 
-		internal static void Reset () { instance = null; SkipVideos = false; }
+		internal static void Reset () { instance = null; }
 
 		public void Initialize () { initialized = true; Console.WriteLine ("[Ads] initialized"); }
 		public void SetUserConsent (bool accept) { Console.WriteLine ("[Ads] consent " + accept); }

@@ -739,8 +739,9 @@ namespace UnityEngine
 
 		public static int Errors;
 		public static bool QuitRequested;
-		public static string AdvertisingId;
-		public static bool TrackingEnabled;
+		/// <summary>The device's settings, kept across a fresh start: its advertising ID and whether it allows ad tracking.</summary>
+		public static string AdvertisingId = "38400000-8cf0-11bd-b23e-10b96e4ef00d";
+		public static bool TrackingEnabled = true;
 		public const float FrameTime = 1f / 60f;
 
 		public static IEnumerable<GameObject> Objects => objects.Where (o => !o.destroyed);
@@ -752,8 +753,7 @@ namespace UnityEngine
 			objects.Clear (); awoken.Clear (); started.Clear (); coroutines.Clear (); builders.Clear (); loaded.Clear (); pendingOps.Clear ();
 			Time.time = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1;
 			Input.down.Clear (); Input.pending.Clear ();
-			Errors = 0; QuitRequested = false; TrackingEnabled = true;
-			AdvertisingId = "38400000-8cf0-11bd-b23e-10b96e40" + seed.ToString ("0000");
+			Errors = 0; QuitRequested = false;
 			Application.persistentDataPath = dataPath;
 			Directory.CreateDirectory (dataPath);
 			PlayerPrefs.Load ();
@@ -768,7 +768,6 @@ namespace UnityEngine
 			UnityEngine.Advertisements.Advertisements.Reset ();
 			UnityEngine.EventSystems.EventSystem.current = null;
 			RemoteSettings.Reset ();
-			AndroidTvChecker.isTv = false;
 		}
 
 		public static void RegisterScene (int buildIndex, Action build) { builders [buildIndex] = build; }

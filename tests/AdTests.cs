@@ -140,6 +140,7 @@ public class AdTests : Fresh
 		Run ("call LeanLocalization CurrentLanguage Russian");
 		Assert.Equal ("Текущий статус: <color=#EC1010FF>Неперсонализированная реклама</color>", Find<Text> ("OptStatus").text);
 		PlayerPrefs.SetInt ("DataPrivacyOptOut", 1);
+		Engine.TrackingEnabled = true;
 		Boot ();
 		Assert.Equal ((true, Engine.AdvertisingId), (Find<Text> ("OptStatus").text.Contains ("#EC1010FF"), Find<Text> ("AdID").text));
 	}

@@ -23,6 +23,11 @@ public abstract class Fresh : IDisposable
 	{
 		Engine.Reset (Data);
 		foreach (var (field, value) in statics) field.SetValue (null, value);
+		AndroidTvChecker.isTv = false;
+		Engine.TrackingEnabled = true;
+		UnityEngine.Advertisements.Advertisements.SkipVideos = false;
+		UnityEngine.Screen.width = 1920;
+		UnityEngine.Screen.height = 1080;
 	}
 
 	/// <summary>Starts the example on this test's data folder and runs the boot to the home menu.</summary>

@@ -33,6 +33,7 @@ public class GameOverTests : Fresh
 		Assert.Equal (120, Leaderboards.samurai.BestScore);
 		Assert.Equal ((true, false), (Achievements.getin.IsUnlocked, Achievements.zombie.IsUnlocked));
 		Assert.Equal ("NEW TOP", Find<Text> ("HighScore").text);
+		Assert.NotEqual (Vector2.zero, ((RectTransform)Find<Transform> ("GameUI")).anchoredPosition);
 
 		Run ("call GameManager Restart", "wait 0.5");
 		Die (50);
