@@ -9,9 +9,9 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-	public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutElastic, InOutFlash, OutBounce }
+	public enum Ease { Linear, InQuad, OutQuad, InOutQuad, OutElastic, InOutFlash, OutBounce }
 	public enum LoopType { Restart, Yoyo }
-	public enum RotateMode { Fast, FastBeyond360 }
+	public enum RotateMode { Fast }
 	public delegate void TweenCallback ();
 	public delegate void TweenCallback<in T> (T value);
 
@@ -210,7 +210,6 @@ namespace DG.Tweening
 		public static void Complete (this Tween t) { if (t != null && !t.killed && t.loops >= 0) t.DoKill (true); }
 		public static bool IsComplete (this Tween t) => t != null && t.completed;
 		public static bool IsActive (this Tween t) => t != null && !t.killed;
-		public static bool IsPlaying (this Tween t) => t.IsActive () && !t.paused && !t.completed;
 		public static CustomYieldInstruction WaitForCompletion (this Tween t) => new WaitWhile (() => !t.killed && !t.completed);
 	}
 

@@ -13,7 +13,6 @@ namespace PowerTools
 		bool playing;
 
 		public AnimationClip Clip => clip;
-		public float Time => time;
 
 		public void Play (AnimationClip clip, float speed = 1f, int hash = 0)
 		{
@@ -36,7 +35,7 @@ namespace PowerTools
 		{
 			if (!IsPlaying () || speed == 0f) return;
 			float from = time;
-			time += UnityEngine.Time.deltaTime * speed;
+			time += Time.deltaTime * speed;
 			if (clip.isLooping && time >= clip.length) {
 				Fire (from, clip.length);
 				from = -1f;

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public float x, y;
 		public Vector2 (float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero => new Vector2 (0, 0);
-		public static Vector2 one => new Vector2 (1, 1);
 		public static Vector2 up => new Vector2 (0, 1);
 		public static Vector2 down => new Vector2 (0, -1);
 		public static Vector2 left => new Vector2 (-1, 0);
@@ -37,7 +36,6 @@ namespace UnityEngine
 		public Vector3 (float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 zero => new Vector3 (0, 0, 0);
 		public static Vector3 one => new Vector3 (1, 1, 1);
-		public static Vector3 up => new Vector3 (0, 1, 0);
 		public static Vector3 down => new Vector3 (0, -1, 0);
 		public static Vector3 operator + (Vector3 a, Vector3 b) => new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator - (Vector3 a, Vector3 b) => new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z);
@@ -54,7 +52,7 @@ namespace UnityEngine
 		public Quaternion (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity => new Quaternion (0, 0, 0, 1);
 		public static Quaternion Inverse (Quaternion q) => new Quaternion (-q.x, -q.y, -q.z, q.w);
-		public static Quaternion Euler (Vector3 e) => new Quaternion (0, 0, Mathf.Sin (e.z * Mathf.Deg2Rad / 2), Mathf.Cos (e.z * Mathf.Deg2Rad / 2));
+		public static Quaternion Euler (Vector3 e) => new Quaternion (0, 0, Mathf.Sin (e.z * Mathf.Deg2Rad / 2), (float)Math.Cos (e.z * Mathf.Deg2Rad / 2));
 		public Vector3 eulerAngles => new Vector3 (0, 0, Mathf.Repeat (2 * (float)Math.Atan2 (z, w) * Mathf.Rad2Deg, 360));
 	}
 
@@ -83,7 +81,6 @@ namespace UnityEngine
 		public static float Repeat (float t, float length) => Clamp (t - (float)Math.Floor (t / length) * length, 0f, length);
 		public static float Sign (float f) => f >= 0f ? 1f : -1f;
 		public static float Sin (float f) => (float)Math.Sin (f);
-		public static float Cos (float f) => (float)Math.Cos (f);
 		public static float Lerp (float a, float b, float t) => a + (b - a) * t;
 	}
 
@@ -130,7 +127,6 @@ namespace UnityEngine
 		public static ILogger unityLogger { get; } = new Logger ();
 		public static bool isDebugBuild => true;
 		public static void Log (object message) { if (unityLogger.logEnabled) Console.WriteLine (message); }
-		public static void LogError (object message) { Engine.Errors++; Console.WriteLine ("Error: " + message); }
 	}
 
 	public static class Time
@@ -351,7 +347,6 @@ namespace UnityEngine
 		public Transform parent { get { return m_parent; } set { SetParent (value); } }
 		public int childCount => children.Count;
 		public Transform GetChild (int i) => children [i];
-		public Transform root => m_parent == null ? this : m_parent.root;
 
 		public void SetParent (Transform p, bool worldPositionStays = false)
 		{
@@ -419,7 +414,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine (IEnumerator routine) => Engine.StartCoroutine (this, routine);
 		public void StopCoroutine (Coroutine routine) { if (routine != null) Engine.StopCoroutine (routine); }
 		public void StopAllCoroutines () { Engine.StopCoroutines (this); }
-		public static void print (object message) { Debug.Log (message); }
 	}
 
 	public class YieldInstruction { }
@@ -476,9 +470,7 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite;
 		public int sortingOrder;
-		public Color color = Color.white;
 	}
 
 	public class Texture : Object
@@ -568,7 +560,6 @@ namespace UnityEngine
 		{
 			internal ParticleSystem ps;
 			public int maxParticles { get { return (int)ps.maxParticles; } set { ps.maxParticles = value; } }
-			public float duration { get { return ps.duration; } set { ps.duration = value; } }
 		}
 		public struct TextureSheetAnimationModule
 		{
@@ -620,13 +611,13 @@ namespace UnityEngine
 	{
 		public RigidbodyType2D bodyType;
 		public Vector2 velocity;
-		public float gravityScale = 1f, mass = 1f;
+		public float gravityScale = 1f;
 		internal Vector2? target;
 		public Vector2 position => transform.position;
 		public void MovePosition (Vector2 position) { target = position; }
 		public void AddForce (Vector2 force, ForceMode2D mode = ForceMode2D.Force)
 		{
-			velocity = velocity + force * (mode == ForceMode2D.Impulse ? 1f / mass : Time.deltaTime / mass);
+			velocity = velocity + force * (mode == ForceMode2D.Impulse ? 1f : Time.deltaTime);
 		}
 	}
 
@@ -648,7 +639,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 m_Size = Vector2.one;
+		public Vector2 m_Size = new Vector2 (1, 1);
 		internal override Vector2 size => m_Size;
 	}
 
@@ -1104,7 +1095,6 @@ namespace UnityEngine.Events
 		protected readonly List<Delegate> listeners = new List<Delegate> ();
 
 		public void AddPersistentListener (Object target, string methodName) { persistent.Add (new KeyValuePair<Object, string> (target, methodName)); }
-		public void RemoveAllListeners () { listeners.Clear (); }
 
 		protected void Fire (object[] args)
 		{

@@ -88,8 +88,9 @@ public class PlayTests : Fresh
 		Assert.Equal ((2, true, false), (PlayerController.SAC, PlayerController.inSpecialAttack, PlayerController.allowSpecialAttack));
 		Assert.Empty (Living);
 		Assert.True (CloudOnce.CloudVariables.SAEverUsed);
-		Run ("wait 1", "press Special");
-		Assert.Equal (2, PlayerController.SAC);
+		GameManager.score = 100;
+		Assert.Contains ("special_granted", Run ("wait 1", "press Special"));
+		Assert.Equal (3, PlayerController.SAC);
 		Run ("wait 2.1");
 		Assert.False (PlayerController.inSpecialAttack);
 		Assert.True (Find<Image> ("Clock").fillAmount < 0.05f);
