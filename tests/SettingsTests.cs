@@ -136,7 +136,7 @@ public class SettingsTests : Fresh
 	}
 
 	[Fact]
-	public void NetworkTimeReadsALocalServerOrFallsBackToTheClock ()
+	public async Task NetworkTimeReadsALocalServerOrFallsBackToTheClock ()
 	{
 		var listener = new TcpListener (IPAddress.Loopback, 0);
 		listener.Start ();
@@ -151,7 +151,7 @@ public class SettingsTests : Fresh
 		});
 		DateTimeNist.server = "http://127.0.0.1:" + port + "/";
 		Assert.Equal (new DateTime (2021, 6, 1, 12, 0, 0, DateTimeKind.Utc).ToLocalTime (), DateTimeNist.Now);
-		serve.Wait ();
+		await serve;
 		listener.Stop ();
 		Assert.True (Math.Abs ((DateTimeNist.Now - DateTime.Now).TotalSeconds) < 5);
 	}
