@@ -102,7 +102,6 @@ namespace DG.Tweening
 			duration = Math.Max (duration, at + t.Full);
 		}
 
-		internal float End => items.Count == 0 ? 0f : items.Max (i => i.Key + i.Value.Full);
 		internal float LastStart => lastStart;
 	}
 
@@ -226,7 +225,7 @@ namespace DG.Tweening
 		public static T OnComplete<T> (this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 		public static T OnKill<T> (this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
 		public static T OnPlay<T> (this T t, TweenCallback action) where T : Tween { t.onPlay = action; return t; }
-		public static Sequence Append (this Sequence s, Tween t) { s.Add (t, s.End); return s; }
+		public static Sequence Append (this Sequence s, Tween t) { s.Add (t, s.duration); return s; }
 		public static Sequence Join (this Sequence s, Tween t) { s.Add (t, s.LastStart); return s; }
 	}
 
