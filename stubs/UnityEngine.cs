@@ -269,7 +269,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public bool activeSelf { get; private set; } = true;
 		public Transform transform { get; private set; }
-		public GameObject gameObject => this;
 		public bool activeInHierarchy => activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
 		public GameObject (string name = "GameObject")
@@ -326,7 +325,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
-		public string tag => gameObject.tag;
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public T GetComponent<T> () => gameObject.GetComponent<T> ();
 		public T GetComponentInChildren<T> () => gameObject.GetComponentInChildren<T> ();
@@ -348,13 +346,11 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild (int i) => children [i];
 
-		public void SetParent (Transform p, bool worldPositionStays = false)
+		public void SetParent (Transform p)
 		{
-			var world = position;
 			m_parent?.children.Remove (this);
 			m_parent = p;
 			p?.children.Add (this);
-			if (worldPositionStays) position = world;
 		}
 
 		public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale (m_parent.lossyScale, localScale);
