@@ -9,12 +9,14 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Starts the game as the engine would and plays the player's part: one command a line on stdin
-/// (see the README). The data folder is the first argument, "save" by default.
+/// (see the README). The data folder is the first argument, "save" by default; a second argument
+/// "tv" starts on a TV.
 /// </summary>
 public static class Program
 {
 	public static void Main (string[] args)
 	{
+		AndroidTvChecker.isTv = args.Length > 1 && args [1] == "tv";
 		Start (args.Length > 0 ? args [0] : "save");
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine ()) != null) {

@@ -147,6 +147,7 @@ public static class Scenes
 		gc.languageButton = (RectTransform)Btn ("Language", home).transform;
 		ads.noAdsButton = Btn ("NoAds", home).gameObject.AddComponent<CanvasGroup> ();
 		ads.tipButton = Btn ("Tip", home, ads.AcceptTIP).gameObject;
+		ads.tipButton.SetActive (false);
 		ads.OptStatus = Label ("OptStatus", home);
 		ads.AdID = Label ("AdID", home);
 		RectTransform settings, unused;
@@ -155,7 +156,7 @@ public static class Scenes
 		gc.setClose = Dialog ("SettingsDialog", home, out settings);
 		gc.repClose = Dialog ("ReportDialog", home, out unused);
 		gc.GDPRClose = Dialog ("GDPRDialog", home, out unused);
-		gc.GDPRMain = Btn ("GDPR", home).gameObject;
+		gc.GDPRMain = Engine.Objects.First (o => o.name == "OpenGDPRDialog");
 		gc.Blood = Check ("Blood", settings);
 		gc.Haptic = Check ("Haptic", settings, false);
 		gc.Vibrate = Check ("Vibrate", settings, false);

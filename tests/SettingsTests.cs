@@ -100,7 +100,7 @@ public class SettingsTests : Fresh
 	{
 		AndroidTvChecker.isTv = true;
 		Boot ();
-		Assert.All (new[] { "GDPR", "Rate", "Support", "PauseButton", "Share", "InfoDialogClose" }, n => Assert.False (Engine.Objects.First (o => o.name == n).activeSelf));
+		Assert.All (new[] { "OpenGDPRDialog", "Rate", "Support", "PauseButton", "Share", "InfoDialogClose" }, n => Assert.False (Engine.Objects.First (o => o.name == n).activeSelf));
 		Assert.Equal ((new Vector2 (70, 34), new Vector2 (130, 40)), (((RectTransform)Find<Transform> ("Restore")).anchoredPosition, ((RectTransform)Find<Transform> ("Language")).sizeDelta));
 	}
 
