@@ -300,7 +300,8 @@ public class AdManager : MonoBehaviour
 		    pvideo)
 		{
 			Debug.Log("show speedup interface");
-			SpeedUpText.text = string.Format(LeanLocalization.GetTranslationText("Recharge"), speedUpMinutes);
+			if (LeanLocalization.GetTranslationText("Recharge") != null)
+				SpeedUpText.text = string.Format(LeanLocalization.GetTranslationText("Recharge"), speedUpMinutes);
 			SpeedUpMenu.DORestart();
 			AnalyticsEvent.AdOffer(true, null, "SpeedUp");
 			return true;
@@ -422,7 +423,8 @@ public class AdManager : MonoBehaviour
 					tipLifeGranted = DateTime.Now;
 					Energy.enabled = false;
 					Health.enabled = true;
-					Info.text = string.Format(LeanLocalization.GetTranslationText("ExtraLife"), xtraLifeMinutes);
+					if (LeanLocalization.GetTranslationText("ExtraLife") != null)
+						Info.text = string.Format(LeanLocalization.GetTranslationText("ExtraLife"), xtraLifeMinutes);
 				}
 				else
 				{
@@ -432,7 +434,8 @@ public class AdManager : MonoBehaviour
 					Health.enabled = false;
 					// The shown duration matches the window TipReset uses, which is xtraSAMinutes
 					// times tipCounter.
-					Info.text = string.Format(LeanLocalization.GetTranslationText("ExtraSA"), xtraSAMinutes * tipCounter);
+					if (LeanLocalization.GetTranslationText("ExtraSA") != null)
+						Info.text = string.Format(LeanLocalization.GetTranslationText("ExtraSA"), xtraSAMinutes * tipCounter);
 				}
 
 				ExtraMenu.DORestart();

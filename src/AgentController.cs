@@ -57,6 +57,7 @@ enum ENEMY_STATE
 	public float attackDistance = 0.45f;
 	public float JumpAttackDistance = 1f;
 	float rand;
+	Vector2 colliderOffset;
 	void OnEnable ()
 	{	GameManager.OnGameStatus += GameStatus;}
 	void OnDisable ()
@@ -65,6 +66,7 @@ enum ENEMY_STATE
 	{
 		cache = GetComponent<Rigidbody2D> ();
 		cacheC = GetComponent<BoxCollider2D> ();
+		colliderOffset = cacheC.offset;
 		m_anim = GetComponent<SpriteAnim> ();
 		m_sprite = GetComponent<SpriteRenderer> ();
 		m_runH = Animator.StringToHash (m_run.name);
@@ -289,8 +291,9 @@ enum ENEMY_STATE
 			MasterAudio.PlaySoundAndForget ("agent_bodyfall");
 			shadow.enableUpdate = true;
 			m_sprite.sortingOrder = Mathf.RoundToInt (-rand * 1000f);
-			// Moves the collider down by the same rand that raised the sprite in INIT.
-			cacheC.offset = new Vector2(cacheC.offset.x, cacheC.offset.y - rand);
+			// Sets the collider below its original offset by the same rand that raised the sprite
+			// in INIT, so repeated landings do not move it further.
+			cacheC.offset = new Vector2(colliderOffset.x, colliderOffset.y - rand);
 			Activate ();
 		}
 	}

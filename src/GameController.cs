@@ -154,9 +154,9 @@ public class GameController : MonoBehaviour
 
     public void Support()
     {
-        // The body is pre-encoded with %20 and %0D%0A; only the operating-system string is escaped
-        // at runtime, so the version, platform and device model are inserted as they are.
-        Application.OpenURL("mailto:support@studio.example?subject=Hordes%20Of%20Enemies%20Feedback&body=%0D%0A%0D%0A----Please%20Do%20Not%20Delete%20The%20Information%20Below----%0D%0AGame%20Version:%20" + Application.version + "%0D%0APlatform:%20" + Application.platform + "%0D%0AOperating%20System:%20" + WWW.EscapeURL(SystemInfo.operatingSystem) + "%0D%0ADevice%20Model:%20" + SystemInfo.deviceModel);
+        // The body is pre-encoded with %20 and %0D%0A; the operating-system and device-model strings
+        // are escaped at runtime, while the version and platform are inserted as they are.
+        Application.OpenURL("mailto:support@studio.example?subject=Hordes%20Of%20Enemies%20Feedback&body=%0D%0A%0D%0A----Please%20Do%20Not%20Delete%20The%20Information%20Below----%0D%0AGame%20Version:%20" + Application.version + "%0D%0APlatform:%20" + Application.platform + "%0D%0AOperating%20System:%20" + WWW.EscapeURL(SystemInfo.operatingSystem) + "%0D%0ADevice%20Model:%20" + WWW.EscapeURL(SystemInfo.deviceModel));
     }
 
     public void Review()

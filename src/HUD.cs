@@ -84,7 +84,8 @@ public class HUD : MonoBehaviour
 			}
 			// Drops any pending restore before a new freeze is scheduled.
 			DOTween.Kill (6);
-			float currentTimeScale = Time.timeScale;
+			// The game's time scale, not the current one, which a hit-stop still running holds at 0.
+			float currentTimeScale = PlayerController.myTimeScale;
 			// Hit-stop freezes the game for half a second of real time. The restore call ignores
 			// timeScale and is tagged id 6 so Init and TogglePause can find it; a scaled call
 			// would never fire while timeScale is 0.

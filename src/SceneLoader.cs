@@ -150,7 +150,8 @@ public class SceneLoader : MonoBehaviour
             if (CloudVariables.totalScore < UnlockScore[scene] && !hsul)
             {
                 unlockInfo.alpha = 1f;
-                unlockInfoText.text = string.Format(LeanLocalization.GetTranslationText("UnlockText"), UnlockScore[scene]);
+                if (LeanLocalization.GetTranslationText("UnlockText") != null)
+                    unlockInfoText.text = string.Format(LeanLocalization.GetTranslationText("UnlockText"), UnlockScore[scene]);
                 UNLOCKED = false;
                 setButton(playButtons[0], false);
                 setButton(playButtons[1], false);
@@ -170,7 +171,8 @@ public class SceneLoader : MonoBehaviour
             if (CloudVariables.totalScore < UnlockScore[scene] && !zsul)
             {
                 unlockInfo.alpha = 1f;
-                unlockInfoText.text = string.Format(LeanLocalization.GetTranslationText("UnlockText"), UnlockScore[scene]);
+                if (LeanLocalization.GetTranslationText("UnlockText") != null)
+                    unlockInfoText.text = string.Format(LeanLocalization.GetTranslationText("UnlockText"), UnlockScore[scene]);
                 UNLOCKED = false;
                 setButton(playButtons[0], false);
                 setButton(playButtons[1], true);

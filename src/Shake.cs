@@ -69,12 +69,14 @@ public class Shake : MonoBehaviour
             PlayerPrefs.SetInt("Shake", shakeMode);
             if (shakeMode > 0)
             {
+                // Completes the previous preview (id 0) so it is back in place before the next one.
+                DOTween.Kill(0, true);
                 if (shakeMode == 1)
                 {
-                    Settings.DOShakeAnchorPos(duration, strength * 0.66f, vibrato, randomness, false, true);
+                    Settings.DOShakeAnchorPos(duration, strength * 0.66f, vibrato, randomness, false, true).SetId(0);
                 }
                 else {
-                    Settings.DOShakeAnchorPos(duration, strength, vibrato, randomness, false, true);
+                    Settings.DOShakeAnchorPos(duration, strength, vibrato, randomness, false, true).SetId(0);
                 }
             }
         }

@@ -81,5 +81,7 @@ public class HomeTests : Fresh
 		Assert.Equal ("Общий счёт 0 - Рекорд 0", Find<Text> ("ScoreText").text);
 		LeanLocalization.CurrentLanguage = "Klingon";
 		Assert.Equal ("Общий счёт 0 - Рекорд 0", Find<Text> ("ScoreText").text);
+		Run ("call SceneLoader SceneSelect true", "call AdManager AcceptTIP");
+		Assert.Equal ((1f, 4), (Find<CanvasGroup> ("UnlockHero").alpha, PlayerController.MaxSAC));
 	}
 }

@@ -73,8 +73,12 @@ public class PlayTests : Fresh
 		Assert.Equal (Scenes.Dead, agent.gameObject.layer);
 		Assert.Contains ("agent_bodyfall", Run ("wait 1.5"));
 		Assert.True (agent.transform.position.y < -0.9f);
+		var landed = agent.GetComponent<BoxCollider2D> ().offset;
 		Run ("wait 11");
 		Assert.Equal ((1, Scenes.Enemy), (agent.HP, agent.gameObject.layer));
+		agent.TakeDamage (1);
+		Run ("wait 1.5");
+		Assert.Equal (landed, agent.GetComponent<BoxCollider2D> ().offset);
 	}
 
 	[Fact]
@@ -109,15 +113,20 @@ public class PlayTests : Fresh
 	}
 
 	[Fact]
-	public void AStrikeWithNobodyInReachShowsTheMissAndAHitAtZeroIsIgnored ()
+	public void AStrikeWithNobodyInReachShowsTheMissASecondHitStopEndsAndAHitAtZeroIsIgnored ()
 	{
 		Play (0);
 		Run ("press Left", "wait 0.1");
 		Assert.True (Find<CanvasGroup> ("Miss").alpha > 0f);
+		PlayerHealth.Instance.TakeDamage (1);
+		Run ("wait 0.1");
+		PlayerHealth.Instance.TakeDamage (1);
+		Run ("wait 0.5");
+		Assert.Equal (1f, Time.timeScale);
 		int updates = 0;
 		PlayerHealth.OnHealthUpdate += (hp, init) => updates++;
-		for (int i = 0; i < 4; i++) PlayerHealth.Instance.TakeDamage (1);
-		Assert.Equal (3, updates);
+		for (int i = 0; i < 2; i++) PlayerHealth.Instance.TakeDamage (1);
+		Assert.Equal (1, updates);
 		Assert.False (GameManager.inGame);
 	}
 

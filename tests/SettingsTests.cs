@@ -110,7 +110,7 @@ public class SettingsTests : Fresh
 		Boot ();
 		var output = Run ("call GameController PrivacyPolicy", "call GameController Support", "call GameController Review");
 		Assert.Contains ("OpenURL http://www.studio.example/privacy/", output);
-		Assert.Contains ("Game%20Version:%201.0%0D%0APlatform:%20LinuxPlayer%0D%0AOperating%20System:%20" + WWW.EscapeURL (SystemInfo.operatingSystem) + "%0D%0ADevice%20Model:%20" + SystemInfo.deviceModel, output);
+		Assert.Contains ("Game%20Version:%201.0%0D%0APlatform:%20LinuxPlayer%0D%0AOperating%20System:%20" + WWW.EscapeURL (SystemInfo.operatingSystem) + "%0D%0ADevice%20Model:%20" + WWW.EscapeURL (SystemInfo.deviceModel), output);
 		Assert.Contains ("OpenURL market://details?id=com.studio.hordes", output);
 	}
 
