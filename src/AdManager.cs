@@ -160,7 +160,7 @@ public class AdManager : MonoBehaviour
 	{
 		if (!AndroidTvChecker.IsAndroidOrFireTv())
 		{
-			var o = Application.RequestAdvertisingIdentifierAsync(
+			var requested = Application.RequestAdvertisingIdentifierAsync(
 				(advertisingId, trackingEnabled, error) =>
 				{
 					Debug.Log("advertisingId " + advertisingId + " " + trackingEnabled + " " + error);
@@ -178,7 +178,7 @@ public class AdManager : MonoBehaviour
 
 			// If the identifier request cannot start, the callback never runs, so the opt-out
 			// status is fetched directly to still reach SDK initialisation.
-			if (!o) DataPrivacy.FetchOptOutStatus(OnOptOutStatus);
+			if (!requested) DataPrivacy.FetchOptOutStatus(OnOptOutStatus);
 			noads = PlayerPrefs.GetInt("ads", 0) > 0;
 			hideNoAds(noads);
 			tipButton.SetActive(true);

@@ -44,7 +44,7 @@ enum ENEMY_STATE
 	/// <summary>
 	/// Holds 0.5 seconds. It is shared by every IDLE pause so no new wait is allocated each loop.
 	/// </summary>
-	readonly WaitForSeconds wait1s = new WaitForSeconds (0.5f);
+	readonly WaitForSeconds waitHalfSecond = new WaitForSeconds (0.5f);
 	readonly Vector3 face_left = new Vector3 (-1f, 1f, 1f);
 	readonly Vector3 face_right = new Vector3 (1f, 1f, 1f);
 	Vector2 hitPoint = new Vector2 (-0.25f, 0.65f);
@@ -213,7 +213,7 @@ enum ENEMY_STATE
 				// ATTACK returns to IDLE, so once in reach the agent alternates attack and a
 				// half-second idle until it dies.
 				currentState = ENEMY_STATE.ATTACK;
-				yield return wait1s;
+				yield return waitHalfSecond;
 				break;
 			case ENEMY_STATE.RUN:
 				m_anim.Play (m_run, speed, m_runH);

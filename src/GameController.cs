@@ -38,7 +38,7 @@ public class GameController : MonoBehaviour
     public static GameObject currentControls;
     public CanvasGroup mainUI;
 
-    private bool mycheck = true;
+    private bool outsideMenu = true;
 
     /// <summary>
     /// On Android TV or Fire TV the touch-only buttons and the on-screen close buttons are hidden,
@@ -232,14 +232,14 @@ public class GameController : MonoBehaviour
     public void tvOSMenuMode(bool inMenu)
     {
         EventSystem.current.SetSelectedGameObject(null);
-        mycheck = !inMenu;
+        outsideMenu = !inMenu;
     }
 
     void Update()
     {
         // Every close button that is interactable is invoked, so several open dialogs can be
         // closed by one press.
-        if (!mycheck && InputManager.ActiveDevice.CommandWasPressed)
+        if (!outsideMenu && InputManager.ActiveDevice.CommandWasPressed)
         {
             if (infoClose.IsInteractable()) infoClose.onClick.Invoke();
             if (langClose.IsInteractable()) langClose.onClick.Invoke();
@@ -252,7 +252,7 @@ public class GameController : MonoBehaviour
         // mode and quits the application outside it.
         if (Input.GetKeyDown(KeyCode.Escape) && mainUI.blocksRaycasts)
         {
-            if (!mycheck)
+            if (!outsideMenu)
             {
                 if (infoClose.IsInteractable()) infoClose.onClick.Invoke();
                 if (langClose.IsInteractable()) langClose.onClick.Invoke();

@@ -85,13 +85,13 @@ public class HUD : MonoBehaviour
 			// Drops any pending restore before a new freeze is scheduled.
 			DOTween.Kill (6);
 			// The game's time scale, not the current one, which a hit-stop still running holds at 0.
-			float currentTimeScale = PlayerController.myTimeScale;
+			float gameTimeScale = PlayerController.myTimeScale;
 			// Hit-stop freezes the game for half a second of real time. The restore call ignores
 			// timeScale and is tagged id 6 so Init and TogglePause can find it; a scaled call
 			// would never fire while timeScale is 0.
 			Time.timeScale = 0f;
 			DOVirtual.DelayedCall (0.5f, delegate() {
-				Time.timeScale = currentTimeScale;
+				Time.timeScale = gameTimeScale;
 			}, true).SetUpdate (true).SetId (6);
 			Debug.Log ("SET TS");
 
