@@ -184,7 +184,7 @@ public class HUD : MonoBehaviour
 				bestShake.Kill ();
 			}
 			// Stamp is returned to its off-screen start (scale 4) only if the last round moved it.
-			if (Stamp.localScale.x != 4f) {
+			if (Stamp.localScale.x != stampScaleReset.x) {
 				Stamp.anchoredPosition = stampPositionReset;
 				Stamp.localScale = stampScaleReset;
 			}

@@ -42,6 +42,6 @@ public class TapArea : MonoBehaviour
     /// </summary>
     private static float InitalSize()
     {
-        return ((float)Screen.height / (float)Screen.width) > 0.7f ? 0.2f : 0.25f;
+        return ((float)Screen.height / Screen.width) > 0.7f ? 0.2f : 0.25f;
     }
 }
